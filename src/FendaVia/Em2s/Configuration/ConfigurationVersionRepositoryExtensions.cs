@@ -22,9 +22,9 @@ public static class ConfigurationVersionRepositoryExtensions
 
     internal static IServiceCollection AddConfigurationSqlRepository(this IServiceCollection services, InfrastructureInitializationContext infrastructureInitializationContext)
     {
-        // Any value other than PostGreSql falls through to the SQL Server registrations. Only that
+        // Any value other than PostgreSql falls through to the SQL Server registrations. Only that
         // branch registers MultiUserDbContext and IUserModificationsProvider.
-        if (infrastructureInitializationContext.Type == DatabaseType.PostGreSql)
+        if (infrastructureInitializationContext.Type == DatabaseType.PostgreSql)
         {
             // The base ConfigurationDatabaseContext resolves to the scoped provider-specific
             // instance, so code asking for either type within one scope shares one context and

@@ -78,7 +78,7 @@ internal sealed class EntityDocumentRepository : IEntityDocumentRepository, IDis
                 AddWhereCriteria(GetPropertyCriteria(criteria, listParameters));
             }
 
-            queryableEntities = this.querySession.Query<EntityBase>(string.Join(" and ", whereCriteria) ?? string.Empty, listParameters.ToArray()).AsQueryable();
+            queryableEntities = AsyncHelper.RunSynchronously(() => this.querySession.QueryAsync<EntityBase>(string.Join(" and ", whereCriteria) ?? string.Empty, listParameters.ToArray())).AsQueryable();
         }
         else
         {

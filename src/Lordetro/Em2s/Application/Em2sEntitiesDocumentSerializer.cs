@@ -3,6 +3,8 @@ using FendaVia.Em2s;
 using FendaVia.Em2s.Geography;
 using FendaVia.Em2s.Metadata;
 using Lordetro.Em2s.Configuration.Common;
+using Casing = Weasel.Core.Casing;
+using System.Buffers;
 using System.Data.Common;
 using System.Diagnostics.CodeAnalysis;
 
@@ -117,4 +119,16 @@ public class Em2sEntitiesDocumentSerializer(IModelMetadata modelMetadata, ITextG
         // from ToJson for the same document.
         return System.Text.Json.JsonSerializer.Serialize(document);
     }
+
+    /// <inheritdoc/>
+    public void WriteTo(IBufferWriter<byte> writer, object document) => writer.Write(System.Text.Encoding.UTF8.GetBytes(ToJson(document)));
+
+    /// <inheritdoc/>
+    public void WriteToCleanJson(IBufferWriter<byte> writer, object document) => writer.Write(System.Text.Encoding.UTF8.GetBytes(ToCleanJson(document)));
+
+    /// <inheritdoc/>
+    public void WriteToJsonWithTypes(IBufferWriter<byte> writer, object document) => writer.Write(System.Text.Encoding.UTF8.GetBytes(ToJsonWithTypes(document)));
+
+    /// <inheritdoc/>
+    public void WriteToParameter(Npgsql.NpgsqlParameter parameter, object value) => (parameter.NpgsqlDbType, parameter.Value) = (NpgsqlTypes.NpgsqlDbType.Jsonb, value is null ? DBNull.Value : ToJson(value));
 }

@@ -35,6 +35,11 @@ internal static class RuntimePostgresRepositoryExtensions
         {
             runtimeOptions.Services.AddAndConfigureMarten(context.ConnectionString);
             runtimeOptions.Services.AddTransient<IEntityDocumentRepository, EntityDocumentRepository>();
+            runtimeOptions.Services.AddTransient(typeof(EntitiesByIdQueryHandler<>));
+            runtimeOptions.Services.AddTransient(typeof(EntitiesByTypeQueryHandler<>));
+            runtimeOptions.Services.AddTransient<EntitiesHierarchyQueryHandler>();
+            runtimeOptions.Services.AddTransient<GetComputedSeriesSourcesQueryHandler>();
+            runtimeOptions.Services.AddTransient<GetComputedSeriesTargetsQueryHandler>();
             runtimeOptions.Services.AddTransient<IConfigurationRepositoriesFactory, StatelessConfigurationRepositoriesFactory>();
             runtimeOptions.Services.AddTransient<IExecutionRepository, StatelessExecutionRepository>();
             runtimeOptions.Services.AddTransient<IBulkEditionHierarchyEntityProviderRepository, StatelessBulkEditionHierarchyEntityProviderRepository>();
@@ -71,7 +76,7 @@ internal static class RuntimePostgresRepositoryExtensions
             options.Serializer(new Em2sEntitiesDocumentSerializer(modelMetadata, textGeometryServices));
             // Marten never creates or alters tables here. The "entities" table in the em2s schema
             // must already exist, for example through migrations.
-            options.AutoCreateSchemaObjects = Weasel.Core.AutoCreate.None;
+            options.AutoCreateSchemaObjects = JasperFx.AutoCreate.None;
             options.DatabaseSchemaName = "em2s";
 
             // This takes every model type derived from EntityBase, but not EntityBase itself. They

@@ -5,7 +5,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 using FendaVia.Em2s.Runtime;
-using FendaVia.Em2s.Runtime.BuildInServices;
 using FendaVia.Em2s.Runtime.Configuration;
 
 using Lordetro.Em2s.Application.Web.API.Tasks;
@@ -27,7 +26,7 @@ internal static class TasksHistorySetupExtensions
     public static IServiceCollection AddTasksHistorySqlRepository(this IServiceCollection services, IConfiguration configuration, InfrastructureInitializationContext context)
     {
         // Any database type other than PostgreSQL falls through to the SQL Server context.
-        if (context.Type == DatabaseType.Postgres)
+        if (context.Type == DatabaseType.PostgreSql)
         {
             // The base TasksHistoryContext resolves to the provider context in the same scope, so
             // the repository can take the base type.

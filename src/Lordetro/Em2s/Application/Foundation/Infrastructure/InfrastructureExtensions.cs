@@ -36,7 +36,6 @@ namespace Lordetro.Em2s.Application.Foundation.Infrastructure
                                  .ConfigureMessageAreaSqlRepository(context.ContextBuilderAction)
                                  .ConfigureDashboardSqlRepository(context.ContextBuilderAction)
                                  .ConfigureAuditLogSqlRepository(context.ContextBuilderAction)
-                                 .ConfigureAlarmsSqlRepository(context.ContextBuilderAction)
                                  .ConfigureAuthorizationSqlRepository(context.ContextBuilderAction)
                                  .ConfigureEntityCommentSqlRepository(context.ContextBuilderAction)
                                  .ConfigureTimeSeriesDependenciesRepository(context.ContextBuilderAction)

@@ -1,7 +1,6 @@
 using System;
 using FendaVia.Em2s.Data;
 using FendaVia.Em2s.Entities;
-using FendaVia.Em2s.Core.Sql;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Collections.Generic;

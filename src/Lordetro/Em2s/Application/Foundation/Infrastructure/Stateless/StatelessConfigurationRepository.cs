@@ -122,7 +122,7 @@ internal sealed class StatelessConfigurationRepository : IConfigurationRepositor
             entityBase.UserId = this.configurationUser.UserId;
         }
 
-        documentStore.BulkInsert(entities, BulkInsertMode.InsertsOnly, 1000);
+        AsyncHelper.RunSynchronously(() => documentStore.BulkInsertAsync(entities, Weasel.Core.BulkInsertMode.InsertsOnly, 1000));
     }
 
     public void Update(IEntityBase entity)
@@ -222,7 +222,7 @@ internal sealed class StatelessConfigurationRepository : IConfigurationRepositor
     {
         // Delete runs in parallel on one shared documentSession, and Delete reads from and writes
         // to that session.
-        Parallel.ForEach(documentSession.Query<EntityBase>(), this.Delete);
+        Parallel.ForEach(AsyncHelper.RunSynchronously(() => documentSession.Query<EntityBase>().ToListAsync()), this.Delete);
     }
 
     public void SaveChanges(ConfigurationRepositorySaveChangesOptions options)
@@ -254,7 +254,7 @@ internal sealed class StatelessConfigurationRepository : IConfigurationRepositor
         this.ExecuteEntityDeleteCallback(deletedEntities, options);
         this.ExecuteEntitySavingCallback(updatedAndSavedEntities.Concat(savedEntities).ToArray(), options, progressAggregator);
 
-        documentSession.SaveChanges();
+        AsyncHelper.RunSynchronously(() => documentSession.SaveChangesAsync());
 
         this.ExecuteEntitySavedCallback(updatedAndSavedEntities, savedEntities, options);
         this.PublishEntitiesOperationEvent(savedEntities, updatedAndSavedEntities, deletedEntities);

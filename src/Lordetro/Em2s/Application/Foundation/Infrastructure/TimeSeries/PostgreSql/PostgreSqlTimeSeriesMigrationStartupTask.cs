@@ -1,6 +1,8 @@
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
 using Npgsql;
 using FendaVia.Em2s;
 using FendaVia.Em2s.Runtime;
@@ -43,7 +45,7 @@ namespace Lordetro.Em2s.Application.Foundation.Infrastructure.TimeSeries.Postgre
                 await serviceProvider.RunUnderServiceScopeAsync<PostgreSqlTimeSeriesContext>(async postgreSqlTimeSeriesContext =>
                 {
                     // Creates PostgreSQL database if not already
-                    var connectionString = configuration.GetConnectionString("DefaultEm2sPostgresRepository");
+                    var connectionString = serviceProvider.GetRequiredService<IOptions<TimeSeriesRepositoryOptions>>().Value.ConnectionString;
 
                     var builder = new NpgsqlConnectionStringBuilder(connectionString);
                     var databaseName = builder.Database;

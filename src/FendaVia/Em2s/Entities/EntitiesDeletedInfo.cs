@@ -1,0 +1,3 @@
+namespace FendaVia.Em2s.Entities;
+
+public sealed record EntitiesDeletedInfo(IReadOnlyList<EntityEventInfo> Entities) : IEntitiesDeleted;

@@ -1,0 +1,5 @@
+namespace FendaVia.Em2s.Geography;
+
+internal sealed class TextGeometryServices : ITextGeometryServices
+{
+}

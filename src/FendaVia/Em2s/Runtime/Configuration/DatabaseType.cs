@@ -1,0 +1,7 @@
+namespace FendaVia.Em2s.Runtime.Configuration;
+
+public enum DatabaseType
+{
+    SqlServer,
+    PostgreSql
+}

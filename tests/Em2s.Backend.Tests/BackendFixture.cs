@@ -1,0 +1,69 @@
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Npgsql;
+using FendaVia.Em2s.Runtime;
+
+namespace Em2s.Backend.Tests;
+
+/// <summary>
+/// Composes the back end as the start does, on a fresh database, and runs its startup tasks.
+/// </summary>
+public sealed class BackendFixture : IAsyncLifetime
+{
+    private readonly string adminConnectionString;
+
+    public BackendFixture()
+    {
+        var settings = new ConfigurationBuilder()
+            .SetBasePath(AppContext.BaseDirectory)
+            .AddJsonFile("appsettings.json")
+            .AddEnvironmentVariables()
+            .Build();
+
+        this.adminConnectionString = settings.GetConnectionString("DefaultEm2sRepository")!;
+        this.ConnectionString = new NpgsqlConnectionStringBuilder(this.adminConnectionString) { Database = $"em2s_test_{Guid.NewGuid():N}" }.ConnectionString;
+        this.Configuration = new ConfigurationBuilder()
+            .AddConfiguration(settings)
+            .AddInMemoryCollection(new Dictionary<string, string?> { ["ConnectionStrings:DefaultEm2sRepository"] = this.ConnectionString })
+            .Build();
+    }
+
+    public string ConnectionString { get; }
+
+    public IConfiguration Configuration { get; }
+
+    public ServiceProvider Services { get; private set; } = null!;
+
+    public async Task InitializeAsync()
+    {
+        await this.ExecuteAsync(this.adminConnectionString, $"CREATE DATABASE \"{this.DatabaseName}\"");
+
+        var services = new ServiceCollection();
+        services.AddEm2sRuntime(this.Configuration);
+        this.Services = services.BuildServiceProvider();
+        await this.Services.RunStartupTasksAsync();
+    }
+
+    public async Task DisposeAsync()
+    {
+        await this.Services.DisposeAsync();
+        NpgsqlConnection.ClearAllPools();
+        await this.ExecuteAsync(this.adminConnectionString, $"DROP DATABASE IF EXISTS \"{this.DatabaseName}\" WITH (FORCE)");
+    }
+
+    private string DatabaseName => new NpgsqlConnectionStringBuilder(this.ConnectionString).Database!;
+
+    private async Task ExecuteAsync(string connectionString, string sql)
+    {
+        await using var connection = new NpgsqlConnection(connectionString);
+        await connection.OpenAsync();
+        await using var command = new NpgsqlCommand(sql, connection);
+        await command.ExecuteNonQueryAsync();
+    }
+}
+
+[CollectionDefinition(Name)]
+public sealed class BackendCollection : ICollectionFixture<BackendFixture>
+{
+    public const string Name = "Back end";
+}

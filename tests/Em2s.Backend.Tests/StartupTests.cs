@@ -1,0 +1,41 @@
+using Npgsql;
+using FendaVia.Em2s.Runtime;
+
+namespace Em2s.Backend.Tests;
+
+[Collection(BackendCollection.Name)]
+public class StartupTests(BackendFixture fixture)
+{
+    [Fact]
+    public async Task Startup_leaves_every_table_in_place_and_runs_again()
+    {
+        string[] expected =
+        [
+            "AnalyticView", "AuditLogs", "ConfigurationVersion", "ConnectorStatus", "Dashboard", "DataSampleHistorizationOption",
+            "EntityComment", "EntityStates", "MessageAreaSystemMessageNotification", "MessageAreaUserMessageNotification",
+            "Profile", "ProfilePermission", "Simulation", "TaskHistory", "TimeSeriesDependencies", "UserProfile", "UserRole",
+            "UserSettings", "mt_doc_entities",
+        ];
+
+        Assert.Equal(expected, await this.TablesAsync());
+
+        await fixture.Services.RunStartupTasksAsync();
+
+        Assert.Equal(expected, await this.TablesAsync());
+    }
+
+    private async Task<string[]> TablesAsync()
+    {
+        await using var connection = new NpgsqlConnection(fixture.ConnectionString);
+        await connection.OpenAsync();
+        await using var command = new NpgsqlCommand("SELECT table_name FROM information_schema.tables WHERE table_schema = 'em2s' AND table_name <> '__EFMigrationsHistory' ORDER BY table_name COLLATE \"C\"", connection);
+        await using var reader = await command.ExecuteReaderAsync();
+        var tables = new List<string>();
+        while (await reader.ReadAsync())
+        {
+            tables.Add(reader.GetString(0));
+        }
+
+        return [.. tables];
+    }
+}
