@@ -36,11 +36,13 @@ public sealed class BackendFixture : IAsyncLifetime
 
     public async Task InitializeAsync()
     {
-        await this.ExecuteAsync(this.adminConnectionString, $"CREATE DATABASE \"{this.DatabaseName}\"");
-
+        // Composed before any connection opens, as the start does: the composition sets Npgsql's
+        // timestamp switch, which Npgsql reads once.
         var services = new ServiceCollection();
         services.AddEm2sRuntime(this.Configuration);
         this.Services = services.BuildServiceProvider();
+
+        await this.ExecuteAsync(this.adminConnectionString, $"CREATE DATABASE \"{this.DatabaseName}\"");
         await this.Services.RunStartupTasksAsync();
     }
 

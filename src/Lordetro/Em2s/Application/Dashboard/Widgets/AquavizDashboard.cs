@@ -1,29 +1,10 @@
 namespace Lordetro.Em2s.Application.Dashboard.Widgets;
 
 /// <summary>
-/// A dashboard as stored whole in the RawDashboard column.
+/// A dashboard as stored whole in the RawDashboard column: its descriptive part and its attributes.
 /// </summary>
-public class AquavizDashboard
+public class AquavizDashboard : AquavizDashboardInfo
 {
-    public Guid DashboardId { get; set; }
-
-    public string Name { get; set; } = string.Empty;
-
-    public string Description { get; set; } = string.Empty;
-
-    public bool IsReadOnly { get; set; }
-
-    /// <summary>
-    /// The hierarchy node the dashboard is attached to.
-    /// </summary>
-    public Guid HierarchyNodeId { get; set; }
-
-    public List<string> Tags { get; set; } = [];
-
-    public string Period { get; set; } = string.Empty;
-
-    public string TimeMode { get; set; } = string.Empty;
-
     /// <summary>
     /// Custom attributes such as "Owner"; queries match on them.
     /// </summary>

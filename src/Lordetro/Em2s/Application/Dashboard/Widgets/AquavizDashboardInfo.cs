@@ -13,6 +13,9 @@ public class AquavizDashboardInfo
 
     public bool IsReadOnly { get; set; }
 
+    /// <summary>
+    /// The hierarchy node the dashboard is attached to.
+    /// </summary>
     public Guid HierarchyNodeId { get; set; }
 
     public List<string> Tags { get; set; } = [];

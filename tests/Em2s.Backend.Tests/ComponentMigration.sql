@@ -1,0 +1,1 @@
+INSERT INTO dbo.ComponentVersion (ComponentName, [Version]) VALUES (N'Test', 2);
