@@ -195,6 +195,13 @@ internal sealed class StatelessConfigurationRepository : IConfigurationRepositor
         //The entity is the same version, so we overwrite the row
         if (entity.StartVersionId == version.Id && entity.UserId == this.configurationUser.UserId)
         {
+            // An entity already queued for deletion (an attached mapping found again from the entity
+            // it attaches, say) is not deleted, nor cleaned up, twice.
+            if (documentSession.PendingChanges.DeletionsFor<EntityBase>().Any(d => ((EntityBase)d.Document).Id == entity.Id))
+            {
+                return;
+            }
+
             documentSession.Delete(entity);
         }
         else
@@ -220,9 +227,8 @@ internal sealed class StatelessConfigurationRepository : IConfigurationRepositor
 
     public void DeleteAll()
     {
-        // Delete runs in parallel on one shared documentSession, and Delete reads from and writes
-        // to that session.
-        Parallel.ForEach(AsyncHelper.RunSynchronously(() => documentSession.Query<EntityBase>().ToListAsync()), this.Delete);
+        // Delete runs for one row after the other: it reads from and writes to the one session.
+        AsyncHelper.RunSynchronously(() => documentSession.Query<EntityBase>().ToListAsync()).ToList().ForEach(this.Delete);
     }
 
     public void SaveChanges(ConfigurationRepositorySaveChangesOptions options)
