@@ -276,4 +276,52 @@ public class StatelessDeleteAllTests(BackendFixture fixture) : IClassFixture<Bac
 
         Assert.Empty(r.Get(new()));
     }
+
+    [Fact]
+    public void DeleteAll_in_a_later_version_deletes_split_and_renamed_entities_there_only()
+    {
+        Site plant, renamed;
+        Meter child;
+        using (var r = Repo.Open(fixture.Services, 300))
+        {
+            plant = r.New<Site>("DA-P");
+            r.Save();
+            child = r.New<Meter>("DA-C", plant.Id);
+            r.Save();
+        }
+
+        using (var r = Repo.Open(fixture.Services, 200))
+        {
+            renamed = r.New<Site>("DB-P");
+            r.Save();
+        }
+
+        using (var r = Repo.Open(fixture.Services, 201))
+        {
+            var stored = r.Get(renamed.Id);
+            stored.Name = "DB-P2";
+            r.Update(stored);
+            r.Save();
+        }
+
+        var added = new List<string>();
+        foreach (var version in new[] { 202, 301 })
+        {
+            using var r = Repo.Open(fixture.Services, version);
+            r.DeleteAll();
+            var options = new ConfigurationRepositorySaveChangesOptions();
+            options.EntityAdded += e => added.Add(e.Name!);
+            r.SaveChanges(options);
+            Assert.Empty(r.Get(new()));
+        }
+
+        string Names(int version)
+        {
+            using var r = Repo.Open(fixture.Services, version);
+            return string.Join(",", r.Get(new()).Select(e => e.Name).Order());
+        }
+
+        Assert.Empty(added);
+        Assert.Equal(("DA-C,DA-P", "DB-P", "DB-P2"), (Names(300), Names(200), Names(201)));
+    }
 }

@@ -206,9 +206,21 @@ internal sealed class StatelessConfigurationRepository : IConfigurationRepositor
         }
         else
         {
-            // A pending insert for this id means the entity was already versioned in this session,
-            // so no second closing row is added and reference cleanup is also skipped.
-            if (documentSession.PendingChanges.InsertsFor<EntityBase>().Any(d => d.Id == entity.Id))
+            // A pending insert for this id means the entity was already versioned in this session.
+            // An open row among them was left by an Update split: it is withdrawn, so that the
+            // closing row deletes the entity. A closing row alone means the entity is already
+            // deleted, so no second closing row is added and reference cleanup is also skipped.
+            var pendingInserts = documentSession.PendingChanges.InsertsFor<EntityBase>().Where(d => d.Id == entity.Id).ToArray();
+
+            if (pendingInserts.FirstOrDefault(d => !d.EndVersionId.HasValue) is { } openRow)
+            {
+                documentSession.Eject(openRow);
+                this.UpdateReferencedEntitiesAndDeleteAttachedEntities(entity);
+
+                return;
+            }
+
+            if (pendingInserts.Length != 0)
             {
                 return;
             }
@@ -227,8 +239,9 @@ internal sealed class StatelessConfigurationRepository : IConfigurationRepositor
 
     public void DeleteAll()
     {
-        // Delete runs for one row after the other: it reads from and writes to the one session.
-        AsyncHelper.RunSynchronously(() => documentSession.Query<EntityBase>().ToListAsync()).ToList().ForEach(this.Delete);
+        // The entities the repository's user sees in its version are deleted one after the other:
+        // Delete reads from and writes to the one session.
+        this.Get(new ObjectCriteria()).Cast<EntityBase>().ToList().ForEach(this.Delete);
     }
 
     public void SaveChanges(ConfigurationRepositorySaveChangesOptions options)
