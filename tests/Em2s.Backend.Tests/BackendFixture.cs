@@ -8,11 +8,19 @@ namespace Em2s.Backend.Tests;
 /// <summary>
 /// Composes the back end as the start does, on a fresh database, and runs its startup tasks.
 /// </summary>
-public sealed class BackendFixture : IAsyncLifetime
+public class BackendFixture : IAsyncLifetime
 {
     private readonly string adminConnectionString;
 
     public BackendFixture()
+        : this([])
+    {
+    }
+
+    /// <summary>
+    /// Composes with these settings over the start's.
+    /// </summary>
+    protected BackendFixture(Dictionary<string, string?> overrides)
     {
         var settings = new ConfigurationBuilder()
             .SetBasePath(AppContext.BaseDirectory)
@@ -24,7 +32,7 @@ public sealed class BackendFixture : IAsyncLifetime
         this.ConnectionString = new NpgsqlConnectionStringBuilder(this.adminConnectionString) { Database = $"em2s_test_{Guid.NewGuid():N}" }.ConnectionString;
         this.Configuration = new ConfigurationBuilder()
             .AddConfiguration(settings)
-            .AddInMemoryCollection(new Dictionary<string, string?> { ["ConnectionStrings:DefaultEm2sRepository"] = this.ConnectionString })
+            .AddInMemoryCollection(new Dictionary<string, string?>(overrides) { ["ConnectionStrings:DefaultEm2sRepository"] = this.ConnectionString })
             .Build();
     }
 
@@ -63,6 +71,11 @@ public sealed class BackendFixture : IAsyncLifetime
         await command.ExecuteNonQueryAsync();
     }
 }
+
+/// <summary>
+/// The back end composed with Stateless set to false.
+/// </summary>
+public sealed class NonStatelessBackendFixture() : BackendFixture(new() { ["Stateless"] = "false" });
 
 [CollectionDefinition(Name)]
 public sealed class BackendCollection : ICollectionFixture<BackendFixture>

@@ -17,16 +17,16 @@ public class StartupTests(BackendFixture fixture)
             "UserSettings", "mt_doc_entities",
         ];
 
-        Assert.Equal(expected, await this.TablesAsync());
+        Assert.Equal(expected, await TablesAsync(fixture.ConnectionString));
 
         await fixture.Services.RunStartupTasksAsync();
 
-        Assert.Equal(expected, await this.TablesAsync());
+        Assert.Equal(expected, await TablesAsync(fixture.ConnectionString));
     }
 
-    private async Task<string[]> TablesAsync()
+    internal static async Task<string[]> TablesAsync(string connectionString)
     {
-        await using var connection = new NpgsqlConnection(fixture.ConnectionString);
+        await using var connection = new NpgsqlConnection(connectionString);
         await connection.OpenAsync();
         await using var command = new NpgsqlCommand("SELECT table_name FROM information_schema.tables WHERE table_schema = 'em2s' AND table_name <> '__EFMigrationsHistory' ORDER BY table_name COLLATE \"C\"", connection);
         await using var reader = await command.ExecuteReaderAsync();
@@ -37,5 +37,19 @@ public class StartupTests(BackendFixture fixture)
         }
 
         return [.. tables];
+    }
+}
+
+public class NonStatelessStartupTests(NonStatelessBackendFixture fixture) : IClassFixture<NonStatelessBackendFixture>
+{
+    [Fact]
+    public async Task Startup_without_stateless_makes_neither_the_document_nor_the_dependencies_table()
+    {
+        // The fixture ran the startup tasks to completion.
+        var tables = await StartupTests.TablesAsync(fixture.ConnectionString);
+
+        Assert.Contains("Dashboard", tables);
+        Assert.DoesNotContain("mt_doc_entities", tables);
+        Assert.DoesNotContain("TimeSeriesDependencies", tables);
     }
 }
