@@ -1,21 +1,11 @@
-using Microsoft.Extensions.DependencyInjection;
 using Lordetro.Em2s.Application.Foundation.Authorization;
 
 namespace Em2s.Backend.Tests;
 
 [Collection(BackendCollection.Name)]
-public sealed class AuthorizationTests(BackendFixture fixture) : IDisposable
+public sealed class AuthorizationTests(BackendFixture fixture) : ScopedTests(fixture)
 {
-    private readonly List<IServiceScope> scopes = [];
-
-    public void Dispose() => this.scopes.ForEach(s => s.Dispose());
-
-    private IAuthorizationRepository New()
-    {
-        var scope = fixture.Services.CreateScope();
-        this.scopes.Add(scope);
-        return scope.ServiceProvider.GetRequiredService<IAuthorizationRepository>();
-    }
+    private IAuthorizationRepository New() => this.New<IAuthorizationRepository>();
 
     private static string Id(string prefix) => $"{prefix}-{Guid.NewGuid()}";
 

@@ -77,6 +77,25 @@ public class BackendFixture : IAsyncLifetime
 /// </summary>
 public sealed class NonStatelessBackendFixture() : BackendFixture(new() { ["Stateless"] = "false" });
 
+/// <summary>
+/// Resolves each service in a scope of its own, as a request would; the scopes end with the test.
+/// </summary>
+public abstract class ScopedTests(BackendFixture fixture) : IDisposable
+{
+    private readonly List<IServiceScope> scopes = [];
+
+    protected BackendFixture Fixture { get; } = fixture;
+
+    public void Dispose() => this.scopes.ForEach(s => s.Dispose());
+
+    protected T New<T>() where T : notnull
+    {
+        var scope = this.Fixture.Services.CreateScope();
+        this.scopes.Add(scope);
+        return scope.ServiceProvider.GetRequiredService<T>();
+    }
+}
+
 [CollectionDefinition(Name)]
 public sealed class BackendCollection : ICollectionFixture<BackendFixture>
 {

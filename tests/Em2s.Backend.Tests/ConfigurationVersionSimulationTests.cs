@@ -1,23 +1,12 @@
-using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Em2s.Configuration;
 using FendaVia.Em2s.Execution;
 
 namespace Em2s.Backend.Tests;
 
 [Collection(BackendCollection.Name)]
-public sealed class ConfigurationVersionSimulationTests(BackendFixture fixture) : IDisposable
+public sealed class ConfigurationVersionSimulationTests(BackendFixture fixture) : ScopedTests(fixture)
 {
     private static readonly DateTime Start = new(2024, 1, 2, 3, 4, 5, DateTimeKind.Unspecified);
-    private readonly List<IServiceScope> scopes = [];
-
-    public void Dispose() => this.scopes.ForEach(s => s.Dispose());
-
-    private T New<T>() where T : notnull
-    {
-        var scope = fixture.Services.CreateScope();
-        this.scopes.Add(scope);
-        return scope.ServiceProvider.GetRequiredService<T>();
-    }
 
     private static ConfigurationVersionInfo Version(int? id, int? previousId, string name, DateTime? end = null) =>
         new(id, previousId, name, Start, new ConfigurationVersionAdditionalInfo

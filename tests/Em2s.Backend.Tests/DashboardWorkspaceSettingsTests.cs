@@ -1,5 +1,4 @@
 using System.Text.Json;
-using Microsoft.Extensions.DependencyInjection;
 using Lordetro.Em2s.Application.Dashboard.Widgets;
 using Lordetro.Em2s.Application.Web.API.Dashboard;
 using Lordetro.Em2s.Application.Web.API.Settings;
@@ -8,18 +7,8 @@ using Lordetro.Em2s.Application.Web.API.Workspace;
 namespace Em2s.Backend.Tests;
 
 [Collection(BackendCollection.Name)]
-public sealed class DashboardWorkspaceSettingsTests(BackendFixture fixture) : IDisposable
+public sealed class DashboardWorkspaceSettingsTests(BackendFixture fixture) : ScopedTests(fixture)
 {
-    private readonly List<IServiceScope> scopes = [];
-
-    public void Dispose() => this.scopes.ForEach(s => s.Dispose());
-
-    private T New<T>() where T : notnull
-    {
-        var scope = fixture.Services.CreateScope();
-        this.scopes.Add(scope);
-        return scope.ServiceProvider.GetRequiredService<T>();
-    }
 
     private static AquavizDashboard Board(Guid node, string name, Dictionary<string, string>? attributes) =>
         new() { DashboardId = Guid.NewGuid(), HierarchyNodeId = node, Name = name, Tags = ["t"], Period = "P1D", Attributes = attributes };

@@ -1,4 +1,3 @@
-using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Em2s.Hierarchies;
 using Lordetro.Em2s;
 using Lordetro.Em2s.Application.EntityComment;
@@ -8,19 +7,11 @@ using Comment = Lordetro.Em2s.Domain.Core.Foundation.EntityComment;
 namespace Em2s.Backend.Tests;
 
 [Collection(BackendCollection.Name)]
-public sealed class EntityCommentTests(BackendFixture fixture) : IDisposable
+public sealed class EntityCommentTests(BackendFixture fixture) : ScopedTests(fixture)
 {
     private static readonly DateTime Day = new(2020, 3, 1, 0, 0, 0, DateTimeKind.Utc);
-    private readonly List<IServiceScope> scopes = [];
 
-    public void Dispose() => this.scopes.ForEach(s => s.Dispose());
-
-    private IEntityCommentRepository New()
-    {
-        var scope = fixture.Services.CreateScope();
-        this.scopes.Add(scope);
-        return scope.ServiceProvider.GetRequiredService<IEntityCommentRepository>();
-    }
+    private IEntityCommentRepository New() => this.New<IEntityCommentRepository>();
 
     private static DateTime? H(double? hours) => hours.HasValue ? Day.AddHours(hours.Value) : null;
 

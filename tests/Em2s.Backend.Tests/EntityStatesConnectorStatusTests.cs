@@ -1,23 +1,12 @@
-using Microsoft.Extensions.DependencyInjection;
 using FendaVia.Em2s;
 using Lordetro.Em2s.Application.EntityStates;
 
 namespace Em2s.Backend.Tests;
 
 [Collection(BackendCollection.Name)]
-public sealed class EntityStatesConnectorStatusTests(BackendFixture fixture) : IDisposable
+public sealed class EntityStatesConnectorStatusTests(BackendFixture fixture) : ScopedTests(fixture)
 {
     private static readonly EntityProperty[] Properties = [new("Count", typeof(int)), new("Label", typeof(string))];
-    private readonly List<IServiceScope> scopes = [];
-
-    public void Dispose() => this.scopes.ForEach(s => s.Dispose());
-
-    private T New<T>() where T : notnull
-    {
-        var scope = fixture.Services.CreateScope();
-        this.scopes.Add(scope);
-        return scope.ServiceProvider.GetRequiredService<T>();
-    }
 
     private async Task<string> StatesAsync(Guid entity, int simulation = -1, EntityProperty[]? properties = null) =>
         string.Join(";", (await New<IEntityStatesRepository>().GetStatesAsync(entity, properties ?? Properties, simulation))

@@ -1,4 +1,3 @@
-using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 using FendaVia.Em2s.Data;
 using Lordetro.Em2s.Application;
@@ -8,23 +7,13 @@ using Lordetro.Em2s.Application.Web.API.MessageArea;
 namespace Em2s.Backend.Tests;
 
 [Collection(BackendCollection.Name)]
-public sealed class NotificationTests(BackendFixture fixture) : IDisposable
+public sealed class NotificationTests(BackendFixture fixture) : ScopedTests(fixture)
 {
     private static readonly DateTime Day = new(2030, 6, 1, 0, 0, 0, DateTimeKind.Utc);
-    private readonly List<IServiceScope> scopes = [];
-
-    public void Dispose() => this.scopes.ForEach(s => s.Dispose());
-
-    private T New<T>() where T : notnull
-    {
-        var scope = fixture.Services.CreateScope();
-        this.scopes.Add(scope);
-        return scope.ServiceProvider.GetRequiredService<T>();
-    }
 
     private async Task<object?> ScalarAsync(string table, string column, Guid id)
     {
-        await using var connection = new NpgsqlConnection(fixture.ConnectionString);
+        await using var connection = new NpgsqlConnection(this.Fixture.ConnectionString);
         await connection.OpenAsync();
         await using var command = new NpgsqlCommand($"SELECT \"{column}\" FROM em2s.\"{table}\" WHERE id = @id", connection);
         command.Parameters.AddWithValue("id", id);

@@ -1,4 +1,3 @@
-using Microsoft.Extensions.DependencyInjection;
 using Newtonsoft.Json.Linq;
 using FendaVia.Em2s.Execution;
 using Lordetro.Em2s.Application.Foundation.Audit;
@@ -7,18 +6,8 @@ using Lordetro.Em2s.Application.Web.API.Tasks;
 namespace Em2s.Backend.Tests;
 
 [Collection(BackendCollection.Name)]
-public sealed class TasksHistoryAuditTests(BackendFixture fixture) : IDisposable
+public sealed class TasksHistoryAuditTests(BackendFixture fixture) : ScopedTests(fixture)
 {
-    private readonly List<IServiceScope> scopes = [];
-
-    public void Dispose() => this.scopes.ForEach(s => s.Dispose());
-
-    private T New<T>() where T : notnull
-    {
-        var scope = fixture.Services.CreateScope();
-        this.scopes.Add(scope);
-        return scope.ServiceProvider.GetRequiredService<T>();
-    }
 
     private static DateTime At(int year, double hours) => new DateTime(year, 5, 1, 0, 0, 0, DateTimeKind.Utc).AddHours(hours);
 
