@@ -54,7 +54,7 @@ public sealed class DashboardWorkspaceSettingsTests(BackendFixture fixture) : Sc
         Assert.Empty(await NamesAsync(new() { ["Owner"] = "ann", ["Site"] = "s" }, node2));
         Assert.Equal(["Other"], await NamesAsync(new() { ["Owner"] = "ann" }, node));
         Assert.Empty(await NamesAsync(new() { ["Owner"] = "bob" }, node));
-        Assert.Contains("Bare", await NamesAsync(null, node));
+        Assert.Equal(["Bare", "Other"], await NamesAsync(null, node));
         Assert.Equal(["Bare", "Other"], (await New<IDashboardRepository>().GetDashboardInfoAsync([node])).Select(d => d.Name).Order());
 
         Assert.False(await New<IDashboardRepository>().DeleteAsync(Guid.NewGuid()));

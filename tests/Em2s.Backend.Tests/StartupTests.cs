@@ -1,5 +1,8 @@
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 using FendaVia.Em2s.Runtime;
+using Lordetro.Em2s.Application;
 
 namespace Em2s.Backend.Tests;
 
@@ -22,6 +25,20 @@ public class StartupTests(BackendFixture fixture)
         await fixture.Services.RunStartupTasksAsync();
 
         Assert.Equal(expected, await TablesAsync(fixture.ConnectionString));
+    }
+
+    [Fact]
+    public async Task Sql_server_tasks_history_migration_that_fails_stops_the_start()
+    {
+        var services = new ServiceCollection();
+        services.AddEm2sRuntime(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
+        {
+            ["DatabaseType"] = "SqlServer",
+            ["ConnectionStrings:DefaultEm2sRepository"] = "Server=localhost,1;Database=em2s;Connect Timeout=1",
+        }).Build());
+        await using var provider = services.BuildServiceProvider();
+
+        await Assert.ThrowsAnyAsync<Exception>(() => provider.GetServices<IStartupTask>().OfType<SqlMigrationStartupTask>().Single().ExecuteAsync());
     }
 
     internal static async Task<string[]> TablesAsync(string connectionString)

@@ -104,6 +104,7 @@ public class StatelessConfigurationRepositoryTests(BackendFixture fixture) : ICl
         Assert.Equal(Repo.Ids(m1), r.Get(new() { Properties = { new("Code", "ab-1") } }).Ids());
         Assert.Equal(Repo.Ids(m2), r.Get(new() { Properties = { new("Code", "y-", ObjectPropertyOperatorCriteria.Contains) } }).Ids());
         Assert.Equal(Repo.Ids(m3), r.Get(new() { Types = { typeof(Meter) }, Properties = { new("Code", null) } }).Ids());
+        Assert.Equal(Repo.Ids(m1, m2, m3), r.Get(new() { Types = { typeof(Meter) }, Properties = { new("Conflicted", false) } }).Ids());
         Assert.Equal(Repo.Ids(m1), r.Get(new() { Properties = { new("SiteReference", site.Id, IsEntityReference: true) } }).Ids());
         Assert.Throws<InvalidOperationException>(() => r.Get(new() { Properties = { new("Code", null, ObjectPropertyOperatorCriteria.Contains) } }));
         Assert.Equal(Repo.Ids(m1, m2, m3), r.Get(new() { ReferenceId = site.Id }).Ids());

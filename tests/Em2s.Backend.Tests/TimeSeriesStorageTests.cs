@@ -44,8 +44,7 @@ public class TimeSeriesStorageTests(BackendFixture fixture)
         try
         {
             Assert.Equal("TTTT", await StartAsync(connectionString, true));
-            await QueryAsync(connectionString, "UPDATE em2s.\"DataSampleHistorizationOption\" SET enable_for_observed_scalar_data = false");
-            Assert.Equal("FTTT", await StartAsync(connectionString, false));
+            Assert.Equal("FFFF", await StartAsync(connectionString, false));
             Assert.Equal("TTTT", await StartAsync(connectionString, true));
         }
         finally

@@ -144,8 +144,8 @@ internal sealed class EntityDocumentRepository : IEntityDocumentRepository, IDis
                         if (criteriaProperty.Value is not null)
                         {
                             // Values are compared as text, so the ToString form has to match the
-                            // stored JSON text exactly.
-                            listParameters.Add(criteriaProperty.Value.ToString()!);
+                            // stored JSON text exactly; a boolean is stored as true or false.
+                            listParameters.Add(criteriaProperty.Value is bool boolean ? (boolean ? "true" : "false") : criteriaProperty.Value.ToString()!);
                         }
                     }
                     break;

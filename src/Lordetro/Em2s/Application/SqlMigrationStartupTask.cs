@@ -34,8 +34,8 @@ internal class SqlMigrationStartupTask(IConfiguration configuration, Em2sRuntime
     /// <inheritdoc />
     public async Task ExecuteAsync(CancellationToken cancellationToken = default)
     {
-        // Exceptions below are logged and not rethrown, so a failed migration does not stop
-        // startup from this method.
+        // Exceptions below are logged by message and rethrown, so a failed migration stops
+        // startup, matching RethrowException.
         try
         {
             // TasksHistory database
@@ -52,6 +52,7 @@ internal class SqlMigrationStartupTask(IConfiguration configuration, Em2sRuntime
         catch (Exception e)
         {
             logger.LogError(e.Message);
+            throw;
         }
     }
 }

@@ -118,7 +118,7 @@ internal class DashboardRepository : IDashboardRepository
     {
         if (query.CustomAttributes == null || query.CustomAttributes.Count == 0)
         {
-            return true;
+            return !query.HierarchyNodeId.HasValue || dashboardEntity.HierarchyNodeId.Equals(query.HierarchyNodeId.Value);
         }
 
         // The owner is checked against the entity column first, so non-matching rows skip

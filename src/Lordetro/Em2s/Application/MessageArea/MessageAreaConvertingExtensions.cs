@@ -90,7 +90,7 @@ internal static class MessageAreaConvertingExtensions
         persistenceModel.Severity = model.Severity;
         persistenceModel.JsonParameters = MapToJsonParameters(model.Parameters);
         persistenceModel.HierarchyNodeId = model.HierarchyNodeId;
-        persistenceModel.Attributes = model.Attributes;
+        persistenceModel.Attributes = model.Attributes.Any() ? model.Attributes : null;
     }
 
     /// <summary>

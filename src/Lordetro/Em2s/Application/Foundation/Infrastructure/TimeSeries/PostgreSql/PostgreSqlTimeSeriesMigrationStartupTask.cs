@@ -75,24 +75,22 @@ namespace Lordetro.Em2s.Application.Foundation.Infrastructure.TimeSeries.Postgre
                     }
                     else
                     {
-                        // If configuration says not enableHistory, dont check for table features
+                        // If configuration says not enableHistory, the row is switched off as well
                         if (!enableHistory)
                         {
                             logger.LogInformation("Historization is not activated according to current configuration");
                         }
-                        else
-                        {
-                            // Update existing data with enableHistory options
-                            var existingDataSampleOption = await postgreSqlTimeSeriesContext.DataSampleHistorizationOptions.FirstOrDefaultAsync(cancellationToken);
-                            existingDataSampleOption.EnableForForecastBinaryData = enableHistory;
-                            existingDataSampleOption.EnableForForecastScalarData = enableHistory;
-                            existingDataSampleOption.EnableForObservedBinaryData = enableHistory;
-                            existingDataSampleOption.EnableForObservedScalarData = enableHistory;
 
-                            await postgreSqlTimeSeriesContext.SaveChangesAsync(cancellationToken);
+                        // Update existing data with enableHistory options
+                        var existingDataSampleOption = await postgreSqlTimeSeriesContext.DataSampleHistorizationOptions.FirstOrDefaultAsync(cancellationToken);
+                        existingDataSampleOption.EnableForForecastBinaryData = enableHistory;
+                        existingDataSampleOption.EnableForForecastScalarData = enableHistory;
+                        existingDataSampleOption.EnableForObservedBinaryData = enableHistory;
+                        existingDataSampleOption.EnableForObservedScalarData = enableHistory;
 
-                            logger.LogInformation("Historization settings updated according to current configuration");
-                        }
+                        await postgreSqlTimeSeriesContext.SaveChangesAsync(cancellationToken);
+
+                        logger.LogInformation("Historization settings updated according to current configuration");
                     }
                 });
             }
