@@ -1,4 +1,3 @@
-using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Npgsql;
 using FendaVia.Em2s.Runtime;
@@ -30,13 +29,7 @@ public class StartupTests(BackendFixture fixture)
     [Fact]
     public async Task Sql_server_tasks_history_migration_that_fails_stops_the_start()
     {
-        var services = new ServiceCollection();
-        services.AddEm2sRuntime(new ConfigurationBuilder().AddInMemoryCollection(new Dictionary<string, string?>
-        {
-            ["DatabaseType"] = "SqlServer",
-            ["ConnectionStrings:DefaultEm2sRepository"] = "Server=localhost,1;Database=em2s;Connect Timeout=1",
-        }).Build());
-        await using var provider = services.BuildServiceProvider();
+        await using var provider = TimeSeriesStorageTests.SqlServer(new() { ["ConnectionStrings:DefaultEm2sRepository"] = "Server=localhost,1;Database=em2s;Connect Timeout=1" });
 
         await Assert.ThrowsAnyAsync<Exception>(() => provider.GetServices<IStartupTask>().OfType<SqlMigrationStartupTask>().Single().ExecuteAsync());
     }

@@ -67,10 +67,10 @@ public class TimeSeriesStorageTests(BackendFixture fixture)
         Assert.Empty(withoutKey.GetServices<IStartupTask>().OfType<HistorizationSettingsSqlServerStartupTask>());
     }
 
-    private static ServiceProvider SqlServer(Dictionary<string, string?> settings)
+    internal static ServiceProvider SqlServer(Dictionary<string, string?> settings)
     {
         settings["DatabaseType"] = "SqlServer";
-        settings["ConnectionStrings:DefaultEm2sRepository"] = Sql;
+        settings.TryAdd("ConnectionStrings:DefaultEm2sRepository", Sql);
         var services = new ServiceCollection();
         services.AddEm2sRuntime(new ConfigurationBuilder().AddInMemoryCollection(settings).Build());
         return services.BuildServiceProvider();
