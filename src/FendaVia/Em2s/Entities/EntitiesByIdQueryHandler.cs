@@ -16,11 +16,11 @@ internal class EntitiesByIdQueryHandler<T> : EntitiesQueryHandler<EntityByIdQuer
     /// </summary>
     protected override Task<IReadOnlyList<T>> HandleAsync(EntityByIdQuery<T> query)
     {
-        var entity = this.entityDocumentRepository.GetById(query.Id)
+        var entities = this.entityDocumentRepository.GetById(query.Id)
                          .AsEnumerable()
                          .Cast<T>()
                          .ToArray();
 
-        return Task.FromResult<IReadOnlyList<T>>(entity);
+        return Task.FromResult<IReadOnlyList<T>>(entities);
     }
 }

@@ -14,8 +14,8 @@ internal class EntitiesByTypeQueryHandler<T> : EntitiesQueryHandler<EntitiesByTy
     {
         // Entities of subtypes of T are included through the type expansion in the repository.
         // OfType then drops anything that is not a T.
-        var entity = this.entityDocumentRepository.GetByTypes(typeof(T)).OfType<T>().ToArray();
+        var entities = this.entityDocumentRepository.GetByTypes(typeof(T)).OfType<T>().ToArray();
 
-        return Task.FromResult<IReadOnlyList<T>>(entity);
+        return Task.FromResult<IReadOnlyList<T>>(entities);
     }
 }

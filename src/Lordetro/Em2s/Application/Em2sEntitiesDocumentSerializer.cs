@@ -48,10 +48,10 @@ public class Em2sEntitiesDocumentSerializer(IModelMetadata modelMetadata, ITextG
     /// <inheritdoc/>
     public T FromJson<T>(Stream stream)
     {
-        using StreamReader rr = new (stream);
+        using StreamReader streamReader = new (stream);
         // Every read path strips U+0001 characters the same way before parsing, so stream, reader,
         // sync and async reads agree.
-        string result = rr.ReadToEnd().Replace("\u0001", string.Empty);
+        string result = streamReader.ReadToEnd().Replace("\u0001", string.Empty);
         // The payload is always read as EntityBase and then cast, so T must be a type that
         // EntityBase instance can be cast to, or an InvalidCastException is thrown.
         return (T)(object)serializer.ReadJson<EntityBase>(result);
@@ -67,8 +67,8 @@ public class Em2sEntitiesDocumentSerializer(IModelMetadata modelMetadata, ITextG
     /// <inheritdoc/>
     public async ValueTask<T> FromJsonAsync<T>(Stream stream, CancellationToken cancellationToken = default)
     {
-        using StreamReader rr = new (stream);
-        string result = (await rr.ReadToEndAsync(cancellationToken)).Replace("\u0001", string.Empty);
+        using StreamReader streamReader = new (stream);
+        string result = (await streamReader.ReadToEndAsync(cancellationToken)).Replace("\u0001", string.Empty);
         return (T)(object)serializer.ReadJson<EntityBase>(result);
     }
 
@@ -85,8 +85,8 @@ public class Em2sEntitiesDocumentSerializer(IModelMetadata modelMetadata, ITextG
     /// <inheritdoc/>
     public object FromJson(Type type, Stream stream)
     {
-        using StreamReader rr = new (stream);
-        string result = rr.ReadToEnd().Replace("\u0001", string.Empty);
+        using StreamReader streamReader = new (stream);
+        string result = streamReader.ReadToEnd().Replace("\u0001", string.Empty);
         return serializer.ReadJson(type, result);
     }
 
@@ -100,8 +100,8 @@ public class Em2sEntitiesDocumentSerializer(IModelMetadata modelMetadata, ITextG
     /// <inheritdoc/>
     public async ValueTask<object> FromJsonAsync(Type type, Stream stream, CancellationToken cancellationToken = default)
     {
-        using StreamReader rr = new (stream);
-        string result = (await rr.ReadToEndAsync(cancellationToken)).Replace("\u0001", string.Empty);
+        using StreamReader streamReader = new (stream);
+        string result = (await streamReader.ReadToEndAsync(cancellationToken)).Replace("\u0001", string.Empty);
         return serializer.ReadJson(type, result);
     }
 

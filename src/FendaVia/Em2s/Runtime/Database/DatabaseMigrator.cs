@@ -101,17 +101,17 @@ internal class DatabaseMigrator : IDatabaseMigrator
                 return;
             }
 
-            var componentDatbaseVersion = context.GetComponentDatabaseVersion(option.ComponentName);
-            if (!componentDatbaseVersion.IsUpToDate)
+            var componentDatabaseVersion = context.GetComponentDatabaseVersion(option.ComponentName);
+            if (!componentDatabaseVersion.IsUpToDate)
             {
-                this.logger.LogWarning("Running {ComponentName} database migration script {MigrationScriptName}. [{RequiredVersion}]", option.ComponentName, option.MigrationScriptName, componentDatbaseVersion.RequiredVersion);
+                this.logger.LogWarning("Running {ComponentName} database migration script {MigrationScriptName}. [{RequiredVersion}]", option.ComponentName, option.MigrationScriptName, componentDatabaseVersion.RequiredVersion);
 
                 // A missing embedded script throws ArgumentException before any connection is
                 // opened for this component.
                 string script = option.TypeInAssemblyContainingEmbeddedScript.Assembly.GetDatabaseScriptContent(option.MigrationScriptName);
                 var connectionString = this.configuration.GetConnectionString(option.ConnectionStringName);
                 this.em2sDatabase.RunScript(connectionString, script);
-                this.logger.LogInformation("{ComponentName} database migration script {MigrationScriptName} completed. [{RequiredVersion}]", option.ComponentName, option.MigrationScriptName, componentDatbaseVersion.RequiredVersion);
+                this.logger.LogInformation("{ComponentName} database migration script {MigrationScriptName} completed. [{RequiredVersion}]", option.ComponentName, option.MigrationScriptName, componentDatabaseVersion.RequiredVersion);
             }
         }
     }

@@ -28,8 +28,8 @@ internal class ConnectorStatusRepository
     /// </summary>
     public async Task SetConnectorStatusAsync(Guid connectorId, FendaVia.Em2s.ConnectorStatus status)
     {
-        var their = await GetConnectorStatusInternalAsync(connectorId);
-        if (their == null)
+        var existingModel = await GetConnectorStatusInternalAsync(connectorId);
+        if (existingModel == null)
         {
             var entity = new ConnectorStatusModel
             {
@@ -41,9 +41,9 @@ internal class ConnectorStatusRepository
         }
         else
         {
-            their.Status = status;
+            existingModel.Status = status;
             // The row is already tracked from the query, so Update just marks it modified.
-            dbContext.ConnectorStatus.Update(their);
+            dbContext.ConnectorStatus.Update(existingModel);
         }
 
         await dbContext.SaveChangesAsync();

@@ -62,12 +62,12 @@ namespace Lordetro.Em2s.Application.Foundation.Infrastructure.Stateless
                 if (!childrenMap.TryGetValue(parentId, out var children))
                     return Array.Empty<EntityEntry>();
 
-                var ret = new List<EntityEntry>(children);
+                var descendants = new List<EntityEntry>(children);
                 // Depth-first recursion; a cycle in ParentId links would recurse without end.
                 foreach (var child in children)
-                    ret.AddRange(GetAllChildren(child.Id));
+                    descendants.AddRange(GetAllChildren(child.Id));
 
-                return ret.ToArray();
+                return descendants.ToArray();
             }
         }
 
