@@ -64,8 +64,7 @@ internal sealed class EntityDocumentRepository : IEntityDocumentRepository, IDis
 
             void AddWhereCriteria(IEnumerable<string> tokens)
             {
-                var criteria = $"({string.Join(" or ", tokens)})";
-                whereCriteria.Add(criteria);
+                whereCriteria.Add($"({string.Join(" or ", tokens)})");
             }
 
             if (criteria.Types.Count > 0)

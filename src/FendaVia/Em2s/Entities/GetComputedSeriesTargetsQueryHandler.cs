@@ -1,6 +1,5 @@
 namespace FendaVia.Em2s.Entities;
 
-using FendaVia.Em2s.Entities;
 using FendaVia.Em2s.Metadata;
 using FendaVia.Em2s.TimeSeries;
 using FendaVia.Em2s.TimeSeries.Dependencies;

@@ -23,7 +23,7 @@ internal static class UserSettingsSqlRepositoryExtensions
         services.AddDbContext<UserSettingsContext>(optionsAction);
         // Scoped matches the default lifetime of AddDbContext, so the repository and its context
         // share one scope.
-        services.AddScoped<IUserSettingsRepository, Lordetro.Em2s.Application.Settings.UserSettingsRepository>();
+        services.AddScoped<IUserSettingsRepository, UserSettingsRepository>();
 
         return services;
     }

@@ -22,7 +22,7 @@ internal static class WorkspaceSqlRepositoryExtensions
         // Repositories
         services.AddDbContext<AnalyticViewContext>(optionsAction);
         // Scoped to match the AnalyticViewContext lifetime from AddDbContext.
-        services.AddScoped<IAnalyticViewRepository, Lordetro.Em2s.Application.Workspace.AnalyticViewRepository>();
+        services.AddScoped<IAnalyticViewRepository, AnalyticViewRepository>();
 
         return services;
     }

@@ -52,8 +52,6 @@ namespace FendaVia.Em2s.Configuration.Sql
                 query = query.Where(v => v.Id == criteria.VersionId.Value);
             }
 
-            var versionsDatabase = query.Select(a => a);
-
             var requests = new List<(ConfigurationVersionDatabase, bool)>();
 
             // All simulations are loaded once into memory. Each version is then matched against
@@ -61,10 +59,9 @@ namespace FendaVia.Em2s.Configuration.Sql
             var simulations = Context.Simulations.ToList();
 
             // Enumerating runs the version query here, filtered only by VersionId when it is set.
-            foreach (var v in versionsDatabase)
+            foreach (var v in query)
             {
-                var a = simulations.Any(s => s.ConfigurationVersionId == v.Id);
-                requests.Add((v, a));
+                requests.Add((v, simulations.Any(s => s.ConfigurationVersionId == v.Id)));
             }
 
 

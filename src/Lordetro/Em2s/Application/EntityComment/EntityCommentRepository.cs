@@ -59,7 +59,7 @@ namespace Lordetro.Em2s.Application.EntityComment
 
             // Only comments on the given node or its descendants are returned; a HashSet keeps
             // each lookup constant-time in the loop below.
-            var hierarchNodesIds = criteria.HierarchyNode.GetNodeHierarchyIds().ToHashSet();
+            var hierarchyNodesIds = criteria.HierarchyNode.GetNodeHierarchyIds().ToHashSet();
             // Null or empty CommentsIds means no id filter, not "match nothing".
             var commentsIds = criteria.CommentsIds is { Count: > 0 } ? criteria.CommentsIds.ToHashSet() : null;
 
@@ -82,14 +82,12 @@ namespace Lordetro.Em2s.Application.EntityComment
 
             var comments = new List<Lordetro.Em2s.Domain.Core.Foundation.EntityComment>();
 
-            var comment = WithSortCriteria(query, criteria.SortCriteria);
-
             // Enumerating runs the query synchronously and brings every row in the time window
             // into memory; the hierarchy and id filters are applied here, not in SQL, and the sort
             // order from the query is kept.
-            foreach (var entity in comment)
+            foreach (var entity in WithSortCriteria(query, criteria.SortCriteria))
             {
-                if (!hierarchNodesIds.Contains(entity.EntityId))
+                if (!hierarchyNodesIds.Contains(entity.EntityId))
                 {
                     continue;
                 }
