@@ -7,6 +7,7 @@ using FendaVia.Em2s.Runtime.Configuration;
 using FendaVia.Em2s.TimeSeries.CommentManagement;
 using FendaVia.Em2s.TimeSeries.ForecastData.Sql;
 using FendaVia.Em2s.TimeSeries.Sql;
+using Lordetro.Em2s.Application.Foundation.Infrastructure.TimeSeries;
 using Lordetro.Em2s.Application.Foundation.Infrastructure.TimeSeries.Sql;
 using System.Diagnostics.CodeAnalysis;
 
@@ -64,7 +65,7 @@ public static class TimeSeriesSqlRepositoryExtensions
     {
         // The task is registered whenever the key is present, whether true or false. If the key is
         // missing, nothing is registered.
-        bool? historizationIsEnabled = options.Configuration.GetValue<bool?>($"{FeatureManagementConstants.FeaturesSectionKey}:TimeSeriesDataSampleHistorization");
+        bool? historizationIsEnabled = options.Configuration.GetValue<bool?>($"{FeatureManagementConstants.FeaturesSectionKey}:{TimeSeriesHistorizationOptions.Key}");
 
         if (historizationIsEnabled is not null)
         {

@@ -34,7 +34,7 @@ internal class DatabaseMigrationTask : IStartupTask
     public async Task ExecuteAsync(CancellationToken cancellationToken = default)
     {
         // With the flag off, nothing runs, including the pre and post migration actions.
-        if (await featureManager.IsEnabledAsync("DatabaseAutoMigration"))
+        if (await featureManager.IsEnabledAsync(nameof(DatabaseFeatures.DatabaseAutoMigration)))
         {
             await databaseMigrator.MigrateAsync(cancellationToken);
         }

@@ -22,7 +22,7 @@ internal class DashboardEntity
         ModifiedOn = CreatedOn;
         // A missing Attributes dictionary or missing "Owner" key gives an empty owner, which the
         // Required attribute accepts because empty strings are allowed.
-        if (dashboard.Attributes != null && dashboard.Attributes.TryGetValue("Owner", out var owner))
+        if (dashboard.Attributes != null && dashboard.Attributes.TryGetValue(DashboardRepositoryConsts.OwnerAttributeKey, out var owner))
         {
             Owner = owner;
         }
@@ -93,7 +93,7 @@ internal class DashboardEntity
         Tags = dashboard.Tags.ToList();
         // The owner is only replaced when the attribute is present and differs ignoring case, so
         // an absent "Owner" attribute keeps the stored owner rather than clearing it.
-        if (dashboard.Attributes != null && dashboard.Attributes.TryGetValue("Owner", out var owner) && !owner.Equals(Owner, StringComparison.OrdinalIgnoreCase))
+        if (dashboard.Attributes != null && dashboard.Attributes.TryGetValue(DashboardRepositoryConsts.OwnerAttributeKey, out var owner) && !owner.Equals(Owner, StringComparison.OrdinalIgnoreCase))
         {
             // Update the owner if provided in the attributes
             Owner = owner;

@@ -123,7 +123,7 @@ internal class DashboardRepository : IDashboardRepository
 
         // The owner is checked against the entity column first, so non-matching rows skip
         // deserialization.
-        if (query.CustomAttributes.TryGetValue("Owner", out string? owner) &&
+        if (query.CustomAttributes.TryGetValue(DashboardRepositoryConsts.OwnerAttributeKey, out string? owner) &&
             !dashboardEntity.Owner.Equals(owner, StringComparison.OrdinalIgnoreCase))
         {
             return false;

@@ -88,7 +88,7 @@ namespace Lordetro.Em2s.Application.Foundation.Infrastructure.Stateless
         {
             // The key includes the assembly-qualified CLR type name, so two model types with the
             // same short name in different assemblies never share cached accessors.
-            string key = $"{nameof(StatelessExecutionRepository)}_{entityType.ClrType.AssemblyQualifiedName}";
+            string key = $"{CacheKeyPrefix}_{entityType.ClrType.AssemblyQualifiedName}";
             // Metadata is built once per CLR type and reused from the application state store; two
             // threads missing at the same time each build it and the later Set wins.
             if (this.applicationStateStore.TryGetValue(

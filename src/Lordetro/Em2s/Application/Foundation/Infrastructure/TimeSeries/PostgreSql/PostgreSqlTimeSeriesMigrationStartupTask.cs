@@ -59,7 +59,7 @@ namespace Lordetro.Em2s.Application.Foundation.Infrastructure.TimeSeries.Postgre
 
                     logger.LogInformation("The Em2s PostgreSQL database {DatabaseName} has been created/updated", databaseName);
 
-                    bool enableHistory = configuration.GetValue<bool>(FendaVia.Em2s.FeatureManagementConstants.FeaturesSectionKey + ":TimeSeriesDataSampleHistorization");
+                    bool enableHistory = configuration.GetValue<bool>(FendaVia.Em2s.FeatureManagementConstants.FeaturesSectionKey + ":" + TimeSeriesHistorizationOptions.Key);
 
                     // If no row exists insert a new one based on actual Features configuration 
                     if (!await postgreSqlTimeSeriesContext.DataSampleHistorizationOptions.AnyAsync(cancellationToken))

@@ -32,7 +32,7 @@ namespace Lordetro.Em2s.Application.Foundation.Infrastructure.TimeSeries.Sql
             await using SqlConnection connection = new(connectionString);
 
             // A missing key reads as false, so history is switched off unless the feature is set.
-            bool enableHistory = configuration.GetValue<bool>(FendaVia.Em2s.FeatureManagementConstants.FeaturesSectionKey + ":TimeSeriesDataSampleHistorization");
+            bool enableHistory = configuration.GetValue<bool>(FendaVia.Em2s.FeatureManagementConstants.FeaturesSectionKey + ":" + TimeSeriesHistorizationOptions.Key);
 
             List<string> tables = new()
             {
